@@ -1,0 +1,9 @@
+namespace Daldadex.BLL
+{
+    /// <summary>
+    /// This class has no members.
+    /// </summary>
+    public class Class1
+    {
+    }
+}
