@@ -9,7 +9,7 @@ using (var books = new WorkedCase())
     var fifo = new CostFiFo(books.Session, null).FiFoVoucher(books.Kho.ID, books.VatTu.ID, 12);
     Console.WriteLine($"FiFoVoucher of 12 units: {fifo}");
     var bll = new TypeCostInventoryBLL(books.Session, null);
-    foreach (var line in bll.SumVatTu(WorkedCase.From, WorkedCase.To, "152", books.Nhom.ID, books.Kho))
+    foreach (var line in bll.SumVatTu(WorkedCase.From, WorkedCase.To, books.TaiKhoan.Ma, books.Nhom.ID, books.Kho))
     {
         Console.WriteLine($"SumVatTu: {line.Ma} {line.SoLuong} {line.SoTien}");
     }

@@ -47,13 +47,13 @@ namespace Daldadex.Tests
         [Fact]
         public void SumVatTuAddsPeriodReceiptsToOpeningBalance()
         {
-            var line = Assert.Single(bll.SumVatTu(From, To, "152", Nhom.ID, Kho));
+            var line = Assert.Single(bll.SumVatTu(From, To, TaiKhoan.Ma, Nhom.ID, Kho));
             Assert.Equal(("VT01", 25m, 600m), (line.Ma, line.SoLuong, line.SoTien));
 
             // An issue before the period lowers the opening balance; another warehouse's receipt is left out.
             Post(new DateTime(2026, 1, 20), -1, 2, 40, Kho);
             Post(new DateTime(2026, 2, 4), 1, 7, 70, khoKhac);
-            line = Assert.Single(bll.SumVatTu(From, To, "152", Nhom.ID, Kho));
+            line = Assert.Single(bll.SumVatTu(From, To, TaiKhoan.Ma, Nhom.ID, Kho));
             Assert.Equal((23m, 560m), (line.SoLuong, line.SoTien));
         }
 
@@ -91,8 +91,8 @@ namespace Daldadex.Tests
             var giaVon = new DM_TaiKhoan { IDTaiKhoan = Guid.NewGuid(), Ma = "632" };
             Exec("insert into DM_TAIKHOAN values (CHAR_TO_UUID(?), ?)", giaVon.IDTaiKhoan, giaVon.Ma);
             var chungTu = Voucher(new DateTime(2026, 2, 20));
-            Row(Entry(chungTu, TaiKhoan.IDTaiKhoan, "632", -1, 90), Guid.NewGuid(), 3, 90, Kho);
-            var doiUng = Entry(chungTu, giaVon.IDTaiKhoan, "152", 1, 0);
+            Row(Entry(chungTu, TaiKhoan.IDTaiKhoan, giaVon.Ma, -1, 90), Guid.NewGuid(), 3, 90, Kho);
+            var doiUng = Entry(chungTu, giaVon.IDTaiKhoan, TaiKhoan.Ma, 1, 0);
 
             bll.UpdateTaiKhoanDU(TaiKhoan, Nhom);
             Assert.Equal(90m, Scalar("select SOTIEN from TB_DINHKHOAN where IDDINHKHOAN=CHAR_TO_UUID(?)", doiUng));
