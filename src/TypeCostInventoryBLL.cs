@@ -166,21 +166,22 @@ namespace Daldadex.BLL
 
         /// <summary>
         /// Counter-entries (HeSo=1) whose TaiKhoanDU equals this account's code get the summed row
-        /// amounts. Those amounts come from issue entries of the item group in the same voucher.
+        /// amounts. Those amounts come from issue entries of the item group in the same voucher; a
+        /// counter-entry whose voucher has none keeps its amount.
         /// </summary>
         public void UpdateTaiKhoanDU(DM_TaiKhoan tk, DMS_NhomChiTiet ct)
         {
             string sql;
             string sql1;
             sql = " update TB_DINHKHOAN d ";
-            sql += "set d.SoTien= (select SUM(r.sotien) from TB_CHITIETROW r inner join ";
+            sql += "set d.SoTien= coalesce((select SUM(r.sotien) from TB_CHITIETROW r inner join ";
             sql += "TB_CHITIET c on r.IDCHITIETROW=c.IDCHITIETROW inner join DM_CHITIET ct   ";
             sql += "on ct.ID=c.ID inner join TB_DINHkhoan k on k.IDDINHKHOAN=r.IDDINHKHOAN  ";
             sql += "inner join DMS_NHOMCHITIET n on n.ID=ct.IDNHOM                  ";
             sql1= sql;
             sql = sql1 + " where k.HESO=-1 and n.ID=CHAR_TO_UUID('" + ct.ID.ToFireBird() + "') and k.IDTAIKHOAN= CHAR_TO_UUID('" + tk.IDTaiKhoan.ToFireBird()+"') ";
             sql+= " and k.TAIKHOANDU in (select tk.ma from DM_Taikhoan tk inner join TB_DinhKhoan dk        ";
-            sql += " on tk.IDTAIKHOAN=dk.IDTAIKHOAN) and d.IDChungtu=k.IDCHUNGTU group by r.IDDINHKHOAN ) where d.TaiKhoanDU=:taiKhoanDu and d.HeSo=1  ";
+            sql += " on tk.IDTAIKHOAN=dk.IDTAIKHOAN) and d.IDChungtu=k.IDCHUNGTU ), d.SoTien) where d.TaiKhoanDU=:taiKhoanDu and d.HeSo=1  ";
 
             normalSession.CreateSQLQuery(sql).SetString("taiKhoanDu", tk.Ma).ExecuteUpdate();
         }

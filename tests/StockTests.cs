@@ -92,10 +92,14 @@ namespace Daldadex.Tests
             Exec("insert into DM_TAIKHOAN values (CHAR_TO_UUID(?), ?)", giaVon.IDTaiKhoan, giaVon.Ma);
             var chungTu = Voucher(new DateTime(2026, 2, 20));
             Row(Entry(chungTu, TaiKhoan.IDTaiKhoan, giaVon.Ma, -1, 90), Guid.NewGuid(), 3, 90, Kho);
+            Row(Entry(chungTu, TaiKhoan.IDTaiKhoan, giaVon.Ma, -1, 30), Guid.NewGuid(), 1, 30, Kho);
             var doiUng = Entry(chungTu, giaVon.IDTaiKhoan, TaiKhoan.Ma, 1, 0);
+            // A counter-entry whose voucher has no issue entry keeps its amount.
+            var khongXuat = Entry(Voucher(new DateTime(2026, 2, 21)), giaVon.IDTaiKhoan, TaiKhoan.Ma, 1, 50);
 
             bll.UpdateTaiKhoanDU(TaiKhoan, Nhom);
-            Assert.Equal(90m, Scalar("select SOTIEN from TB_DINHKHOAN where IDDINHKHOAN=CHAR_TO_UUID(?)", doiUng));
+            Assert.Equal(120m, Scalar("select SOTIEN from TB_DINHKHOAN where IDDINHKHOAN=CHAR_TO_UUID(?)", doiUng));
+            Assert.Equal(50m, Scalar("select SOTIEN from TB_DINHKHOAN where IDDINHKHOAN=CHAR_TO_UUID(?)", khongXuat));
         }
 
         [Fact]
