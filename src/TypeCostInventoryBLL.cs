@@ -243,14 +243,14 @@ namespace Daldadex.BLL
 
 
         /// <summary>
-        /// Builds yyyy-MM-dd by splitting the short date on '/'. This assumes a culture that writes
-        /// day/month/year.
+        /// Builds yyyy-MM-dd by splitting the date, written as day/month/year whatever the culture,
+        /// on '/'.
         /// </summary>
         public static string ToDateFireBird(this DateTime value)
         {
             String dateSQL = String.Empty;
             DateTime date = Convert.ToDateTime(value);
-            String datelocation = date.ToShortDateString();
+            String datelocation = date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             string[] datelocattion = datelocation.Split('/');
             dateSQL = datelocattion[2].ToString() + "-" + datelocattion[1].ToString() + "-" + datelocattion[0].ToString();
             return dateSQL;
