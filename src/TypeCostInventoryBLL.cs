@@ -216,11 +216,10 @@ namespace Daldadex.BLL
         {
             byte[] bytesArr = value.ToByteArray();
             string tmp = null;
-            int ketNoi = 0;
 
             for (int i = 0; i < 16; i++)
             {
-                switch (ketNoi)
+                switch (i)
                 {
                     case 4:
                     case 6:
@@ -236,7 +235,6 @@ namespace Daldadex.BLL
                 {
                     tmp += bytesArr[i].ToString("X");
                 }
-                ketNoi += 1;
             }
             return tmp.ToUpper();
         }
@@ -248,12 +246,9 @@ namespace Daldadex.BLL
         /// </summary>
         public static string ToDateFireBird(this DateTime value)
         {
-            String dateSQL = String.Empty;
-            DateTime date = Convert.ToDateTime(value);
-            String datelocation = date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
-            string[] datelocattion = datelocation.Split('/');
-            dateSQL = datelocattion[2].ToString() + "-" + datelocattion[1].ToString() + "-" + datelocattion[0].ToString();
-            return dateSQL;
+            String dateText = value.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            string[] dateParts = dateText.Split('/');
+            return dateParts[2] + "-" + dateParts[1] + "-" + dateParts[0];
         }
 
     }
