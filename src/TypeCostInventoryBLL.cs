@@ -58,14 +58,13 @@ namespace Daldadex.BLL
         public void UpdateGiaTheoKho(DM_TaiKhoan tk, DM_ChiTiet ct, decimal Soluong, decimal SoTien,DateTime fromdate, DateTime todate, DM_ChiTiet IDKho)
         {
             string sql;
-            string sql2;
             // Unit price is total money over total quantity, rounded to the configured decimals. A
             // Soluong of zero throws DivideByZeroException.
             decimal priceU = Math.Round(SoTien / Soluong, DaldadexStatic.PublicOption.RoundDonGia);
             // Any comma decimal separator is swapped for a dot so that the SQL literal parses.
-            string geti = priceU.ToString().Replace(",", ".");
+            string priceText = priceU.ToString().Replace(",", ".");
 
-            sql = " update TB_CHITIETROW set DONGIA='" + geti + "',SOTIEN=" + geti + " * SoLuong";
+            sql = " update TB_CHITIETROW set DONGIA='" + priceText + "',SOTIEN=" + priceText + " * SoLuong";
             sql += " where IDCHITIETROW in (";
             sql += " select r.IDCHITIETROW from TB_CHITIETROW r";
             sql += " inner join TB_DINHKHOAN d on d.IDDINHKHOAN=r.IDDINHKHOAN";
@@ -75,12 +74,11 @@ namespace Daldadex.BLL
             sql += " inner join TB_ChiTiet ct on ct.IDCHITIETROW=v.IDCHITIETROW  ";
             sql += " where ct.ID=CHAR_TO_UUID('" + IDKho.ID.ToFireBird() + "')) ";
             sql +=  " and  (a.NgayGhiSo  between :fromdate and :todate) ";
-            sql2 = sql;
             // Only issue entries (HeSo = -1) of this item and account, inside the date range and
             // warehouse, are repriced.
-            sql2 += " and c.ID=CHAR_TO_UUID('" + ct.ID.ToFireBird() + "') and d.IDTAIKHOAN= CHAR_TO_UUID('" + tk.IDTaiKhoan.ToFireBird() + "') and d.HeSo = -1)  ";
+            sql += " and c.ID=CHAR_TO_UUID('" + ct.ID.ToFireBird() + "') and d.IDTAIKHOAN= CHAR_TO_UUID('" + tk.IDTaiKhoan.ToFireBird() + "') and d.HeSo = -1)  ";
 
-            normalSession.CreateSQLQuery(sql2).SetDateTime("fromdate", fromdate).SetDateTime("todate", todate).ExecuteUpdate();
+            normalSession.CreateSQLQuery(sql).SetDateTime("fromdate", fromdate).SetDateTime("todate", todate).ExecuteUpdate();
         }
 
         /// <summary>
@@ -90,22 +88,20 @@ namespace Daldadex.BLL
         public void UpdateGia(DM_TaiKhoan tk, DM_ChiTiet ct, decimal Soluong, decimal SoTien, DateTime fromdate, DateTime todate)
         {
             string sql;
-            string sql2;
             decimal priceU = Math.Round(SoTien / Soluong, DaldadexStatic.PublicOption.RoundDonGia);
-            string geti = priceU.ToString().Replace(",", ".");
+            string priceText = priceU.ToString().Replace(",", ".");
 
 
-            sql = " update TB_CHITIETROW set DONGIA='" + geti + "',SOTIEN=" + geti + " * SoLuong";
+            sql = " update TB_CHITIETROW set DONGIA='" + priceText + "',SOTIEN=" + priceText + " * SoLuong";
             sql += " where IDCHITIETROW in (";
             sql += " select r.IDCHITIETROW from TB_CHITIETROW r";
             sql += " inner join TB_DINHKHOAN d on d.IDDINHKHOAN=r.IDDINHKHOAN";
             sql += " inner join TB_CHITIET c on r.IDCHITIETROW=c.IDCHITIETROW";
             sql += " inner join TB_Chungtu a on a.IDCHUNGTU=d.IDCHUNGTU";
             sql += "   where (a.NgayGhiSo  between '" + fromdate.Year + "/" + fromdate.Month + "/" + fromdate.Day + "' and '" + todate.Year + "/" + todate.Month + "/" + todate.Day + "') ";
-            sql2 = sql;
-            sql2 += " and c.ID=CHAR_TO_UUID('" + ct.ID.ToFireBird() + "') and d.IDTAIKHOAN= CHAR_TO_UUID('" + tk.IDTaiKhoan.ToFireBird() + "') and d.HeSo = -1)  ";
+            sql += " and c.ID=CHAR_TO_UUID('" + ct.ID.ToFireBird() + "') and d.IDTAIKHOAN= CHAR_TO_UUID('" + tk.IDTaiKhoan.ToFireBird() + "') and d.HeSo = -1)  ";
 
-            normalSession.CreateSQLQuery(sql2).ExecuteUpdate();
+            normalSession.CreateSQLQuery(sql).ExecuteUpdate();
         }
 
         /// <summary>
@@ -172,14 +168,12 @@ namespace Daldadex.BLL
         public void UpdateTaiKhoanDU(DM_TaiKhoan tk, DMS_NhomChiTiet ct)
         {
             string sql;
-            string sql1;
             sql = " update TB_DINHKHOAN d ";
             sql += "set d.SoTien= coalesce((select SUM(r.sotien) from TB_CHITIETROW r inner join ";
             sql += "TB_CHITIET c on r.IDCHITIETROW=c.IDCHITIETROW inner join DM_CHITIET ct   ";
             sql += "on ct.ID=c.ID inner join TB_DINHkhoan k on k.IDDINHKHOAN=r.IDDINHKHOAN  ";
             sql += "inner join DMS_NHOMCHITIET n on n.ID=ct.IDNHOM                  ";
-            sql1= sql;
-            sql = sql1 + " where k.HESO=-1 and n.ID=CHAR_TO_UUID('" + ct.ID.ToFireBird() + "') and k.IDTAIKHOAN= CHAR_TO_UUID('" + tk.IDTaiKhoan.ToFireBird()+"') ";
+            sql += " where k.HESO=-1 and n.ID=CHAR_TO_UUID('" + ct.ID.ToFireBird() + "') and k.IDTAIKHOAN= CHAR_TO_UUID('" + tk.IDTaiKhoan.ToFireBird()+"') ";
             sql+= " and k.TAIKHOANDU in (select tk.ma from DM_Taikhoan tk inner join TB_DinhKhoan dk        ";
             sql += " on tk.IDTAIKHOAN=dk.IDTAIKHOAN) and d.IDChungtu=k.IDCHUNGTU ), d.SoTien) where d.TaiKhoanDU=:taiKhoanDu and d.HeSo=1  ";
 
