@@ -8,9 +8,9 @@ namespace Daldadex.DAL
     {
         private ISession normalSession;
 
-        public TB_ChiTietRow_TMPDao(ISession sessionConfig, IStatelessSession statelessSession)
+        public TB_ChiTietRow_TMPDao(ISession session, IStatelessSession statelessSession)
         {
-            normalSession = sessionConfig;
+            normalSession = session;
         }
 
         /// <summary>

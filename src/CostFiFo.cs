@@ -4,7 +4,6 @@ using System.Linq;
 using Daldadex.DAL;
 using NHibernate;
 using Daldadex.Common.Entity;
-using System.Runtime.InteropServices;
 
 namespace Daldadex.BLL
 {
@@ -13,9 +12,9 @@ namespace Daldadex.BLL
         private ISession normalSession;
 
 
-        public CostFiFo(NHibernate.ISession sessionConfig, NHibernate.IStatelessSession statelessSession)
+        public CostFiFo(ISession session, IStatelessSession statelessSession)
         {
-            normalSession = sessionConfig;
+            normalSession = session;
         }
 
         /// <summary>
@@ -47,7 +46,7 @@ namespace Daldadex.BLL
             // Ordering by posting date makes the earliest receipt get used first.
             sqlSelect += " ) order by ct.NGAYGHISO";
 
-            IList<Daldadex.Common.Entity.TB_ChiTietRow> listRow = normalSession.CreateSQLQuery(sqlSelect).AddEntity(typeof(Daldadex.Common.Entity.TB_ChiTietRow)).List<Daldadex.Common.Entity.TB_ChiTietRow>();
+            IList<TB_ChiTietRow> listRow = normalSession.CreateSQLQuery(sqlSelect).AddEntity(typeof(TB_ChiTietRow)).List<TB_ChiTietRow>();
 
             decimal totalCost = 0;
 
@@ -93,8 +92,8 @@ namespace Daldadex.BLL
             }
             // If stock is short, the loop ends with quantity still owed, and the cost returned
             // covers only what was found.
-            TB_ChiTietRow_TMPDao selectrowtmp = new TB_ChiTietRow_TMPDao(normalSession, null);
-            selectrowtmp.Save(row);
+            TB_ChiTietRow_TMPDao rowTmpDao = new TB_ChiTietRow_TMPDao(normalSession, null);
+            rowTmpDao.Save(row);
             return totalCost;
         }
 

@@ -14,9 +14,9 @@ namespace Daldadex.BLL
         private ISession normalSession;
         private IStatelessSession statelessSession;
 
-        public TypeCostInventoryBLL(NHibernate.ISession sessionConfig, NHibernate.IStatelessSession _statelessSession)
+        public TypeCostInventoryBLL(ISession session, IStatelessSession _statelessSession)
         {
-            normalSession = sessionConfig;
+            normalSession = session;
             statelessSession = _statelessSession;
         }
 
