@@ -235,14 +235,11 @@ namespace Daldadex.BLL
 
 
         /// <summary>
-        /// Builds yyyy-MM-dd by splitting the date, written as day/month/year whatever the culture,
-        /// on '/'.
+        /// Writes the date as yyyy-MM-dd whatever the culture.
         /// </summary>
         public static string ToDateFireBird(this DateTime value)
         {
-            String dateText = value.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
-            string[] dateParts = dateText.Split('/');
-            return dateParts[2] + "-" + dateParts[1] + "-" + dateParts[0];
+            return value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
         }
 
     }
